@@ -64,6 +64,7 @@ public class ControllerScript : MonoBehaviour
 		{
 	        var gamepad = new UnityInputDevice( new GamepadEmu1() );
 	        InputManager.AttachDevice ( gamepad );	   
+	        InputManager.AttachDevice ( new UnityInputDevice( new GamepadEmu2() ) );
 	    }  
 
 		speedLabel = GameObject.Find("zSpeedLabel").GetComponent<UILabel>();
