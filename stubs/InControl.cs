@@ -8,9 +8,9 @@ using UnityEngine;
 namespace InControl
 {
 	/// <summary>
-	/// LeftStickX comes first, so it is the target of a mapping that sets none.
+	/// None comes first, so it is the target of a mapping that sets none, and no control reads it.
 	/// </summary>
-	public enum InputControlType { LeftStickX, LeftStickY, Action1, Action2, Action3, Action4 }
+	public enum InputControlType { None, LeftStickX, LeftStickY, Action1, Action2, Action3, Action4 }
 
 	public class InputControlMapping
 	{

@@ -18,7 +18,7 @@ namespace InControl
             // Q, E, R and T act as Action1 to Action4, keeping the gamepad face-button handles.
             this.ButtonMappings = new InputControlMapping[] { new InputControlMapping { Handle = "A Key", Target = InputControlType.Action1, Source = UnityInputDeviceProfile.KeyCodeButton(new KeyCode[] { KeyCode.Q }) }, new InputControlMapping { Handle = "B Key", Target = InputControlType.Action2, Source = UnityInputDeviceProfile.KeyCodeButton(new KeyCode[] { KeyCode.E }) }, new InputControlMapping { Handle = "X Key", Target = InputControlType.Action3, Source = UnityInputDeviceProfile.KeyCodeButton(new KeyCode[] { KeyCode.R }) }, new InputControlMapping { Handle = "Y Key", Target = InputControlType.Action4, Source = UnityInputDeviceProfile.KeyCodeButton(new KeyCode[] { KeyCode.T }) } };
             // A and D form the horizontal axis. S and W drive LeftStickY.
-            this.AnalogMappings = new InputControlMapping[] { new InputControlMapping { Handle = "Arrow Keys X", Source = UnityInputDeviceProfile.KeyCodeAxis(new KeyCode[] { KeyCode.A, KeyCode.D }) }, new InputControlMapping { Handle = "Arrow Keys Y", Target = InputControlType.LeftStickY, Source = UnityInputDeviceProfile.KeyCodeAxis(new KeyCode[] { KeyCode.S, KeyCode.W }) } };
+            this.AnalogMappings = new InputControlMapping[] { new InputControlMapping { Handle = "Arrow Keys X", Target = InputControlType.LeftStickX, Source = UnityInputDeviceProfile.KeyCodeAxis(new KeyCode[] { KeyCode.A, KeyCode.D }) }, new InputControlMapping { Handle = "Arrow Keys Y", Target = InputControlType.LeftStickY, Source = UnityInputDeviceProfile.KeyCodeAxis(new KeyCode[] { KeyCode.S, KeyCode.W }) } };
         }
     }
 }

@@ -17,7 +17,7 @@ namespace InControl
             this.LowerDeadZone = 0f;
             // U, O, Z and P act as Action1 to Action4, keeping the gamepad face-button handles.
             this.ButtonMappings = new InputControlMapping[] { new InputControlMapping { Handle = "A Key", Target = InputControlType.Action1, Source = UnityInputDeviceProfile.KeyCodeButton(new KeyCode[] { KeyCode.U }) }, new InputControlMapping { Handle = "B Key", Target = InputControlType.Action2, Source = UnityInputDeviceProfile.KeyCodeButton(new KeyCode[] { KeyCode.O }) }, new InputControlMapping { Handle = "X Key", Target = InputControlType.Action3, Source = UnityInputDeviceProfile.KeyCodeButton(new KeyCode[] { KeyCode.Z }) }, new InputControlMapping { Handle = "Y Key", Target = InputControlType.Action4, Source = UnityInputDeviceProfile.KeyCodeButton(new KeyCode[] { KeyCode.P }) } };
-            this.AnalogMappings = new InputControlMapping[] { new InputControlMapping { Handle = "Arrow Keys X", Source = UnityInputDeviceProfile.KeyCodeAxis(new KeyCode[] { KeyCode.J, KeyCode.L }) }, new InputControlMapping { Handle = "Arrow Keys Y", Target = InputControlType.LeftStickY, Source = UnityInputDeviceProfile.KeyCodeAxis(new KeyCode[] { KeyCode.K, KeyCode.I }) } };
+            this.AnalogMappings = new InputControlMapping[] { new InputControlMapping { Handle = "Arrow Keys X", Target = InputControlType.LeftStickX, Source = UnityInputDeviceProfile.KeyCodeAxis(new KeyCode[] { KeyCode.J, KeyCode.L }) }, new InputControlMapping { Handle = "Arrow Keys Y", Target = InputControlType.LeftStickY, Source = UnityInputDeviceProfile.KeyCodeAxis(new KeyCode[] { KeyCode.K, KeyCode.I }) } };
         }
     }
 }
