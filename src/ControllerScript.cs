@@ -103,6 +103,7 @@ public class ControllerScript : MonoBehaviour
 			temp23 = GameObject.Find("PlayerInfo 1").transform.localPosition;
 			temp23.x = -260;
 			GameObject.Find("PlayerInfo 1").transform.localPosition = temp23;
+			speedCurrent = 0;
 			player1.switchState(GameFieldScript.State.NEWBALLS, 0.5f);
 			
 			break;
@@ -157,6 +158,7 @@ public class ControllerScript : MonoBehaviour
 
 		case GameType.HUMANVSHUMAN:
 			
+			speedCurrent = 0;
 			player1.switchState(GameFieldScript.State.NEWBALLS, 0.5f);
 			player2.switchState(GameFieldScript.State.NEWBALLS, 0.5f);
 			

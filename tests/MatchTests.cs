@@ -21,7 +21,6 @@ public class MatchTests
 		File.Delete("PlayerPrefs.txt");
 		ControllerScript.gameType = gameType;
 		ControllerScript.difficulty = difficulty;
-		ControllerScript.speedCurrent = 0;
 		return Game.BuildScene();
 	}
 
@@ -189,10 +188,11 @@ public class MatchTests
 	public void TheClockCountsAndTheSpeedStepsEvery120SecondsUpToVeryHigh()
 	{
 		ControllerScript c = Start(ControllerScript.GameType.HUMANVSHUMAN);
-		ControllerScript.speedCurrent = 3;
-		// Both pairs spawn at 2.5 s and fall a row each 0.35 s.
-		Run(2.5f + 2.5f * 0.35f);
-		Assert.Equal("Speed: HIGH", Label("zSpeedLabel"));
+		// Left from a long earlier match in the same session: the match starts at VERY LOW all the same.
+		ControllerScript.speedCurrent = 5;
+		// Both pairs spawn at 2.5 s and fall a row each 2 s.
+		Run(2.5f + 2.5f * 2f);
+		Assert.Equal("Speed: VERY LOW", Label("zSpeedLabel"));
 		Assert.Equal(9, c.player1.ball1.getPosition().y);
 		Assert.Equal(9, c.player2.ball1.getPosition().y);
 		void Play(int seconds)
@@ -209,13 +209,15 @@ public class MatchTests
 			}
 		}
 		Play(120);
+		Assert.Equal("Speed: LOW", Label("zSpeedLabel"));
+		Assert.Equal("Time: 2:08", Label("TimeLabel"));
+		Play(360);
 		Assert.Equal("Speed: VERY HIGH", Label("zSpeedLabel"));
-		Assert.Equal("Time: 2:04", Label("TimeLabel"));
 		Assert.Equal(0.25f, c.player1.newTimeUntilUpdate);
 		Assert.Equal(0.25f, c.player2.newTimeUntilUpdate);
 		Play(120);
 		Assert.Equal("Speed: VERY HIGH", Label("zSpeedLabel"));
-		Assert.Equal("Time: 4:04", Label("TimeLabel"));
+		Assert.Equal("Time: 10:08", Label("TimeLabel"));
 		Assert.Equal(0.25f, c.player1.newTimeUntilUpdate);
 	}
 
