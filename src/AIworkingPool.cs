@@ -14,10 +14,12 @@ public class AIworkingPool : MonoBehaviour
 	static byte sizeY;
 	
 	/// <summary>
-	/// Scratch marks for the flood fill. fallAndDelete leaves them all false when it returns.
+	/// Scratch marks for the flood fill. fallAndDelete leaves them all false when it returns, and holds
+	/// boolFieldLock meanwhile, since each AI scores on its own thread.
 	/// </summary>
 	static bool[,] boolField;
 	static bool[,] boolFieldDelete;
+	static object boolFieldLock = new object();
 
 	/// <summary>
 	/// Colour indices must never equal this value.
@@ -168,6 +170,7 @@ lock(freeBytePool) {
 	/// when nothing was removed.
 	/// </summary>
 	public static float fallAndDelete(byte[,] p, int numFallSteps, bool punishFirst, int scoreForBlackBall) {
+	lock(boolFieldLock) {
 		
 		numFallSteps++;
 		
@@ -258,7 +261,7 @@ lock(freeBytePool) {
 		
 		
 		return points;
-		
+	}
 	}
 	
 	

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -51,5 +52,25 @@ public class FallAndDeleteTests
 		Assert.Equal(2, AIworkingPool.getNumBalls(p));
 		Assert.Equal(ColorMapper.blackBallID, p[5, 0]);
 		Assert.Equal(ColorMapper.blackBallID, p[5, 1]);
+	}
+
+	[Fact]
+	public void TwoComputerPlayersCanRateTheirPlacementsAtTheSameTime()
+	{
+		byte[,] board = Grid("1.....", "0.....", "0.....", "0.....", "0111..");
+		int wrong = 0;
+		ThreadStart rate = () =>
+		{
+			for(int i = 0; i < 10000; i++)
+			{
+				byte[,] p = AIworkingPool.getBytePoolCopy(board);
+				if(AIworkingPool.fallAndDelete(p, 0, false, 0) != 400 + 800) Interlocked.Increment(ref wrong);
+				AIworkingPool.releaseBytePool(p);
+			}
+		};
+		Thread[] threads = { new Thread(rate), new Thread(rate) };
+		foreach(Thread thread in threads) thread.Start();
+		foreach(Thread thread in threads) thread.Join();
+		Assert.Equal(0, wrong);
 	}
 }
