@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The defaults equal D3. setDifficulty only sets the listed fields, so values from an earlier call
-/// carry over.
+/// The defaults equal D3. setDifficulty starts from them, so nothing carries over from an earlier
+/// call.
 /// </summary>
 public class AiBehaviour {
 
@@ -43,6 +43,12 @@ public class AiBehaviour {
 
 	public enum Difficulty { D1, D2, D3 }
 	public void setDifficulty(Difficulty d) {
+		onlyOneRekStep = false;
+		doAnError = 0f;
+		punishHeight = 10;
+		punishNumBalls = 10;
+		punishIfBallsKilledInThisStep = true;
+		scoreForBlackBall = 100;
 		switch(d) {
 			case Difficulty.D1: 
 				punishHeight = 100;

@@ -141,6 +141,10 @@ public class MatchTests
 		Assert.True(Run(15f, () => GameOverShown(c), true));
 		Assert.True(c.player2.balls.Count >= 2);
 		Assert.Equal("YOU LOOSE", GameOverText(c));
+		// A later difficulty starts from the defaults, not from what D2 left.
+		c.player2.ai.behaviour.setDifficulty(AiBehaviour.Difficulty.D3);
+		Assert.True(c.player2.ai.behaviour.punishIfBallsKilledInThisStep);
+		Assert.False(c.player2.ai.behaviour.onlyOneRekStep);
 	}
 
 	[Fact]
