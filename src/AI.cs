@@ -35,7 +35,7 @@ public class AI : MonoBehaviour {
 	public void calcMove() {
 	
 		// Reset before each search; only depth-2 candidates that beat it become bestB1/bestB2.
-		maxPoints = -1000;
+		maxPoints = float.MinValue;
 		
 		moving = false;
 
@@ -46,7 +46,7 @@ public class AI : MonoBehaviour {
 	private void Calc() {
 
 		//At first: Try to find the best move
-		numRunningThreads++;
+		Interlocked.Increment(ref numRunningThreads);
 	
 		// Search runs on a byte snapshot of field.balls, so the live balls are not touched while
 		// scoring.
@@ -72,7 +72,7 @@ public class AI : MonoBehaviour {
 			// A newer calcMove starts a second Calc and raises the count to 2, so the older thread
 			// returns and only one thread steers.
 			if(numRunningThreads >= 2) {
-				numRunningThreads--;
+				Interlocked.Decrement(ref numRunningThreads);
 				return;
 			}
 
@@ -86,7 +86,7 @@ public class AI : MonoBehaviour {
 		//Cross-Motion
 		while(field.ball1.getPosition().x > bestB1.x) {
 			if(numRunningThreads >= 2) {
-				numRunningThreads--;
+				Interlocked.Decrement(ref numRunningThreads);
 				return;
 			}
 
@@ -96,7 +96,7 @@ public class AI : MonoBehaviour {
 		}
 		while(field.ball1.getPosition().x < bestB1.x) {
 			if(numRunningThreads >= 2) {
-				numRunningThreads--;
+				Interlocked.Decrement(ref numRunningThreads);
 				return;
 			}
 
@@ -107,21 +107,21 @@ public class AI : MonoBehaviour {
 
 		//Fall
 		if(numRunningThreads >= 2) {
-			numRunningThreads--;
+			Interlocked.Decrement(ref numRunningThreads);
 				return;
 		}
 
 		Thread.Sleep(behaviour.speedMilliSeconds);
 
 		if(numRunningThreads >= 2) {
-			numRunningThreads--;
+			Interlocked.Decrement(ref numRunningThreads);
 				return;
 		}
 
 		field.aiDown = true;
 
 
-		numRunningThreads--;
+		Interlocked.Decrement(ref numRunningThreads);
 	}
 
 
