@@ -144,7 +144,5 @@ public static class Game
 			Thread.Sleep(15);
 		}
 		screen.WriteLine("\nmain_menu");
-		// The AI threads of a finished match may still wait for a pair that never moves again.
-		Environment.Exit(0);
 	}
 }

@@ -40,6 +40,8 @@ public class AI : MonoBehaviour {
 		moving = false;
 
 		Thread thr = new Thread(Calc);
+		// Steering waits for a pair that may never move again, e.g. after a game over.
+		thr.IsBackground = true;
 		thr.Start();
 		
 	}
