@@ -106,7 +106,8 @@ public class GameFieldScript : MonoBehaviour
 	{
 		bool left = aiLeft, right = aiRight, turn = aiTurn, down = aiDown, turnBack = false;
 		aiLeft = aiRight = aiTurn = aiDown = false;
-		if(ai == null)
+		// The tutorial steers its pair itself, with the ai flags.
+		if(ai == null && !isTutorial)
 		{
 			InputDevice device = InputManager.Devices[playerID - 1];
 			left |= device.LeftStickX.WasPressed && device.LeftStickX.Value < 0;

@@ -158,6 +158,8 @@ public class MatchTests
 		for(int frame = 0; frame < 20000 && Game.Frame(STEP); frame++)
 		{
 			Input.keysDown.Clear();
+			// At 6.25 s the first demonstration moves the pair: a Q there must not drop it.
+			if(frame == 200) Input.keysDown.Add(KeyCode.Q);
 			if(!ok.activeInHierarchy) continue;
 			atEachOk.Add(field.balls.Count + " " + field.balls.Count(ball => ball.colorIndex == ColorMapper.blackBallID) + " " + field.scoreLabel.text);
 			Input.keysDown.Add(KeyCode.Q);
