@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The defaults equal D3. setDifficulty starts from them, so nothing carries over from an earlier
-/// call.
+/// The defaults are D3. setDifficulty starts from them, so nothing carries over from an earlier call.
 /// </summary>
 public class AiBehaviour {
 
@@ -22,10 +21,7 @@ public class AiBehaviour {
 	public AiBehaviour()
 	{
 		speedMilliSeconds = 300;
-		punishHeight = 10;
-		punishNumBalls = 10;
-		punishIfBallsKilledInThisStep = true;
-		scoreForBlackBall = 100;
+		setDifficulty(Difficulty.D3);
 	}
 
 	public enum Speed { LOW, MEDIUM, HIGH }
