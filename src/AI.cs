@@ -54,10 +54,7 @@ public class AI : MonoBehaviour {
 		// scoring.
 		byte[,] p = AIworkingPool.getBytePoolCopy(field.balls);
 
-		int depth = REK_DEPTH;
-
-
-		rekStep(depth, p);
+		rekStep(REK_DEPTH, p);
 		
 		AIworkingPool.releaseBytePool(p);
 
@@ -206,8 +203,7 @@ public class AI : MonoBehaviour {
 	
 
 		// A placement is rated by its own outcome plus the best follow-up placement.
-		float tmpP = rekStep (depth, p);
-		points += tmpP;
+		points += rekStep (depth, p);
 		
 		if(AIworkingPool.ballsInCriticalZone(p)) {
 			// Large enough to outweigh the other terms, so placements that leave balls in the
