@@ -62,8 +62,7 @@ public class ControllerScript : MonoBehaviour
 		// Manual Device Setup
 		if (InputManager.Devices.Count == 0)
 		{
-	        var gamepad = new UnityInputDevice( new GamepadEmu1() );
-	        InputManager.AttachDevice ( gamepad );	   
+	        InputManager.AttachDevice ( new UnityInputDevice( new GamepadEmu1() ) );	   
 	        InputManager.AttachDevice ( new UnityInputDevice( new GamepadEmu2() ) );
 	    }  
 
@@ -97,12 +96,12 @@ public class ControllerScript : MonoBehaviour
 			player2.transform.parent.gameObject.SetActive(false);
 			// Solo layout: the info panel moves right to x = 260 and PlayerInfo 1 moves left to x
 			// = -260, in local units.
-			Vector3 temp23 = infoPanel.transform.localPosition;
-			temp23.x = 260;
-			infoPanel.transform.localPosition = temp23;
-			temp23 = GameObject.Find("PlayerInfo 1").transform.localPosition;
-			temp23.x = -260;
-			GameObject.Find("PlayerInfo 1").transform.localPosition = temp23;
+			Vector3 position = infoPanel.transform.localPosition;
+			position.x = 260;
+			infoPanel.transform.localPosition = position;
+			position = GameObject.Find("PlayerInfo 1").transform.localPosition;
+			position.x = -260;
+			GameObject.Find("PlayerInfo 1").transform.localPosition = position;
 			speedCurrent = 0;
 			player1.switchState(GameFieldScript.State.NEWBALLS, 0.5f);
 			
@@ -274,14 +273,14 @@ public class ControllerScript : MonoBehaviour
 		}
 
 		time++;
-		string temp = "Time: ";
+		string timeText = "Time: ";
 		// Example: time = 65 gives minutes 1, seconds 5, shown as "Time: 1:05".
 		int minutes = time / 60;
 		int seconds = time - (60 * minutes);
-		temp += minutes + ":";
-		if(seconds < 10) temp += "0";
-		temp += seconds;
-		timeLabel.text = temp;
+		timeText += minutes + ":";
+		if(seconds < 10) timeText += "0";
+		timeText += seconds;
+		timeLabel.text = timeText;
 
 		updateSpeed();
 	}
