@@ -31,7 +31,6 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float time;
-		public static float deltaTime;
 	}
 
 	public class WaitForSeconds
@@ -175,11 +174,6 @@ namespace UnityEngine
 			get { return gameObject.transform; }
 		}
 
-		public T GetComponent<T>() where T : class
-		{
-			return gameObject.GetComponent<T>();
-		}
-
 		public void Invoke(string methodName, float time)
 		{
 			InvokeRepeating(methodName, time, 0f);
@@ -277,7 +271,6 @@ namespace UnityEngine
 		public static void RunFrame(float deltaTime)
 		{
 			frame++;
-			Time.deltaTime = deltaTime;
 			Time.time += deltaTime;
 			List<MonoBehaviour> active = GameObject.scene.Where(o => o.activeInHierarchy).SelectMany(o => o.components).ToList();
 			foreach(MonoBehaviour behaviour in active.Where(b => !b.started))
